@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace Plugin.AlroTra.App.Models
+{
+    public class OrderExternalData<T>
+    {
+        [JsonProperty("data")]
+        public T Data { get; set; }
+    }
+}

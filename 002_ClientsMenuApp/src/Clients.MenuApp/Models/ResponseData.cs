@@ -1,4 +1,3 @@
-using Clients.General.Models;
 using Newtonsoft.Json;
 
 namespace Clients.MenuApp.Models

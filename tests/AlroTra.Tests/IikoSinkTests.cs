@@ -7,6 +7,7 @@ using Xunit;
 
 namespace AlroTra.Tests
 {
+    [Collection(FrontHostCollection.Name)]
     public sealed class IikoSinkTests
     {
         [Fact]

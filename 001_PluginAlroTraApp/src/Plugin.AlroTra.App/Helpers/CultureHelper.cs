@@ -46,7 +46,7 @@ namespace Plugin.AlroTra.App.Helpers
             catch (Exception)
             {
                 loadUri = new Uri(string.Format(CultureStringsResPathFormat, "en-US"), UriKind.Relative);
-                return new ResourceDictionary { Source = loadUri };
+                return _lastResourceDictionary = new ResourceDictionary { Source = loadUri };
             }
         }
 

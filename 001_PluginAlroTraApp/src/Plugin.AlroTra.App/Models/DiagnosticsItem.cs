@@ -19,7 +19,7 @@ namespace Plugin.AlroTra.App.Models
             {
                 switch (Status)
                 {
-                    case DiagnosticsStatus.OpenTo:
+                    case DiagnosticsStatus.Success:
                         return new SolidColorBrush(_green);
                     case DiagnosticsStatus.Error:
                         return new SolidColorBrush(_red);

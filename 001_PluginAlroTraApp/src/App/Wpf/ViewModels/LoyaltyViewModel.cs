@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Threading;
 using Clients.MenuApp.Enums;
 using Clients.MenuApp.Interfaces;
 using Clients.MenuApp.Models;
@@ -382,7 +383,7 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                         Coupon = string.Empty;
                         CardNumber = barcode;
                     });
-                    CardNumberApplyCommand.Execute().RunAsync().Wait();
+                    CardNumberApplyCommand.Execute().RunAsync(CancellationToken.None).Wait();
                 }
                 else if (new CouponValidationRule().Validate(barcode).IsValid)
                 {
@@ -391,7 +392,7 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                         CardNumber = string.Empty;
                         Coupon = barcode;
                     });
-                    CouponApplyCommand.Execute().RunAsync().Wait();
+                    CouponApplyCommand.Execute().RunAsync(CancellationToken.None).Wait();
                 }
             });
     }

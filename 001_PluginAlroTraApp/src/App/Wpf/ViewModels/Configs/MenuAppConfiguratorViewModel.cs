@@ -67,6 +67,40 @@ public sealed class MenuAppConfiguratorViewModel : ReactiveObject, IValidatableV
     public ReactiveCommand<Unit, Unit> ClientSecretClearCommand { get; }
     public ReactiveCommand<Unit, Unit> ServerClearCommand { get; }
 
+    public MenuAppConfiguratorViewModel(IViewManager viewManager, MenuAppConfiguratorView view)
+    {
+        try
+        {
+            _viewManager = viewManager;
+            _view = view;
+            Config = PluginContext.MenuAppConfig;
+            ValidationContext = new ValidationContext();
+
+            VerificationCommand = ReactiveCommand.CreateFromObservable(CheckAccess, CanVerificationObservable);
+            ApplyCommand = ReactiveCommand.CreateFromObservable(ConfigSave, CanApplyObservable);
+            ClientIdClearCommand = ReactiveCommand.CreateFromObservable(ClientIdClear, CanClientIdClearObservable);
+            ClientSecretClearCommand = ReactiveCommand.CreateFromObservable(ClientSecretClear, CanClientSecretClearObservable);
+            ServerClearCommand = ReactiveCommand.CreateFromObservable(ServerClear, CanServerClearObservable);
+            CloseCommand = ReactiveCommand.Create(PluginContext.ViewSession.Close);
+
+            _disposables = new CompositeDisposable
+            {
+                this.WhenAnyValue(x => x.Server, x => x.ClientId, x => x.ClientSecret).Subscribe(ResetAccessStatus),
+                VerificationCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
+                ApplyCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
+                ClientIdClearCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
+                ClientSecretClearCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
+                ServerClearCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
+                CloseCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message))
+            };
+        }
+        catch (Exception e)
+        {
+            Log.Error(e, e.Message);
+            PluginContext.ViewSession.Close();
+        }
+    }
+
     public IObservable<bool> CanApplyObservable =>
         this.WhenAnyValue(x => x.Access)
             .Select(x => x == AccessStatus.Success);

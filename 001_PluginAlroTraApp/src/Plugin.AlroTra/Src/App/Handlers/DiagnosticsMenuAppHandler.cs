@@ -8,7 +8,6 @@ using Plugin.AlroTra.App.Wpf.Views;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Organization;
-using Resto.Front.Api.Data.View;
 using Resto.Front.Api.UI;
 using RestSharp;
 using Serilog;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Threading;
 using Plugin.AlroTra.App.Models;
 using Plugin.AlroTra.App.Wpf.Views;
 using ReactiveUI;
@@ -35,7 +36,7 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
 
                 _diagnosticsItems = DiagnosticCommand.ToProperty(this, x => x.DiagnosticsItems);
                 
-                DiagnosticCommand.Execute().RunAsync();
+                DiagnosticCommand.Execute().RunAsync(CancellationToken.None);
 
                 var disposables = new CompositeDisposable();
                 

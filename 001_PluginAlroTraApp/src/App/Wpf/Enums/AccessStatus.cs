@@ -1,0 +1,8 @@
+namespace Plugin.AlroTra.App.Wpf.Enums;
+
+public enum AccessStatus
+{
+    None,
+    Success,
+    Fail
+}

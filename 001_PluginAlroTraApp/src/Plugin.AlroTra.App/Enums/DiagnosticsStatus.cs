@@ -1,0 +1,8 @@
+namespace Plugin.AlroTra.App.Enums
+{
+    public enum DiagnosticsStatus
+    {
+        Success,
+        Error
+    }
+}

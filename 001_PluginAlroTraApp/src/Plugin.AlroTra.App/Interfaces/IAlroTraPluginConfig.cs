@@ -1,0 +1,6 @@
+namespace Plugin.AlroTra.App.Interfaces
+{
+    public interface IAlroTraPluginConfig
+    {
+    }
+}

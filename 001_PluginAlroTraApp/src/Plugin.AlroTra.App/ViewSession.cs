@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -7,10 +6,13 @@ using System.Windows.Threading;
 namespace Plugin.AlroTra.App
 {
     /// <summary>
-    ///     Shows one plug-in window at a time, modally, on an STA thread of its own.
+    ///     Shows the plug-in's windows modally, one at a time, on an STA thread of its own
+    ///     (one dispatcher for every window, so that ReactiveUI's main thread scheduler stays the same).
     /// </summary>
     public sealed class ViewSession
     {
+        private readonly object _lock = new object();
+        private Dispatcher _dispatcher;
         private Window _window;
 
         /// <summary>
@@ -18,28 +20,18 @@ namespace Plugin.AlroTra.App
         /// </summary>
         public void ShowView(Func<Window> createView)
         {
-            ExceptionDispatchInfo error = null;
-            var thread = new Thread(() =>
+            GetDispatcher().Invoke(() =>
             {
                 try
                 {
                     _window = createView();
                     _window.ShowDialog();
                 }
-                catch (Exception exception)
-                {
-                    error = ExceptionDispatchInfo.Capture(exception);
-                }
                 finally
                 {
                     _window = null;
-                    Dispatcher.CurrentDispatcher.InvokeShutdown();
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            error?.Throw();
         }
 
         /// <summary>
@@ -49,6 +41,30 @@ namespace Plugin.AlroTra.App
         {
             var window = _window;
             window?.Dispatcher.Invoke(window.Close);
+        }
+
+        private Dispatcher GetDispatcher()
+        {
+            lock (_lock)
+            {
+                if (_dispatcher != null)
+                    return _dispatcher;
+
+                using (var started = new ManualResetEventSlim())
+                {
+                    var thread = new Thread(() =>
+                    {
+                        _dispatcher = Dispatcher.CurrentDispatcher;
+                        started.Set();
+                        Dispatcher.Run();
+                    }) { IsBackground = true, Name = "AlroTra views" };
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.Start();
+                    started.Wait();
+                }
+
+                return _dispatcher;
+            }
         }
     }
 }

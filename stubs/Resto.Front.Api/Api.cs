@@ -50,7 +50,7 @@ namespace Resto.Front.Api
 
     public interface IOperationService
     {
-        IReadOnlyList<IOrder> GetOrders(bool includeDeleted = false, bool includeClosed = true);
+        IReadOnlyList<IOrder> GetOrders(bool includeDeleted = false, bool excludeDeliveryOrders = false);
         IOrder GetOrderById(Guid orderId);
         string TryGetOrderExternalDataByKey(IOrderStub order, string key);
         IEditSession CreateEditSession();

@@ -77,8 +77,8 @@ namespace Resto.Front.Api.StandIn
             return paymentType;
         }
 
-        public IReadOnlyList<IOrder> GetOrders(bool includeDeleted = false, bool includeClosed = true) =>
-            _orders.Where(o => (includeDeleted || o.Status != OrderStatus.Deleted) && (includeClosed || o.Status != OrderStatus.Closed)).ToList();
+        public IReadOnlyList<IOrder> GetOrders(bool includeDeleted = false, bool excludeDeliveryOrders = false) =>
+            _orders.Where(o => (includeDeleted || o.Status != OrderStatus.Deleted) && !(excludeDeliveryOrders && o is IDeliveryOrder)).ToList();
 
         public IOrder GetOrderById(Guid orderId) =>
             _orders.FirstOrDefault(o => o.Id == orderId) ?? throw new KeyNotFoundException($"Order {orderId} not found.");

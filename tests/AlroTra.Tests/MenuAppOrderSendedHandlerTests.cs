@@ -81,7 +81,7 @@ namespace AlroTra.Tests
         [Fact]
         public void DeliveryOpenAndAlreadyKnownOrders_AreNotSent()
         {
-            var known = _host.AddOrder(PluginHost.Order());
+            var known = _host.AddOrder(PluginHost.Order(OrderStatus.Closed));
             known.SetMenuAppCoupon("PIZZA2024", _host);
             using (new MenuAppOrderSendedHandler())
             {

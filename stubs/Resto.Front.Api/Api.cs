@@ -24,6 +24,7 @@ namespace Resto.Front.Api
 
     public interface ILog
     {
+        void Debug(string message);
         void Info(string message);
         void Warn(string message);
         void Error(string message);

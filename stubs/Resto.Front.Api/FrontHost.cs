@@ -214,6 +214,8 @@ namespace Resto.Front.Api.StandIn
     {
         public List<(string Level, string Message, Exception Exception)> Entries { get; } = new List<(string, string, Exception)>();
 
+        public void Debug(string message) => Write("DEBUG", message, null);
+
         public void Info(string message) => Write("INFO", message, null);
 
         public void Warn(string message) => Write("WARN", message, null);

@@ -29,7 +29,7 @@ namespace AlroTra.Tests
                 ("ERROR", "Plain error", null),
                 ("INFO", "Sent 8", null),
                 ("WARN", "Careful", null),
-                ("WARN", "Detail", null)
+                ("DEBUG", "Detail", null)
             }, host.Log.Entries);
         }
     }

@@ -223,6 +223,7 @@ namespace Resto.Front.Api.Data.Orders
 
     public interface IOrderModifierItem
     {
+        bool Deleted { get; }
         IProduct Product { get; }
         decimal Amount { get; }
         decimal Price { get; }

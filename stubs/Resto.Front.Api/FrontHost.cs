@@ -177,7 +177,7 @@ namespace Resto.Front.Api.StandIn
         public OrderStatus Status { get; set; }
         public List<OrderProductItem> Items { get; } = new List<OrderProductItem>();
         public List<IPaymentItem> Payments { get; } = new List<IPaymentItem>();
-        public decimal ResultSum => Items.Where(i => !i.Deleted).Sum(i => i.Price * i.Amount + i.AssignedModifiers.Sum(m => m.Price * m.Amount));
+        public decimal ResultSum => Items.Where(i => !i.Deleted).Sum(i => i.Price * i.Amount + i.AssignedModifiers.Where(m => !m.Deleted).Sum(m => m.Price * m.Amount));
         IReadOnlyList<IOrderRootItem> IOrder.Items => Items;
         IReadOnlyList<IPaymentItem> IOrder.Payments => Payments;
     }
@@ -205,6 +205,7 @@ namespace Resto.Front.Api.StandIn
 
     public sealed class OrderModifierItem : IOrderModifierItem
     {
+        public bool Deleted { get; set; }
         public IProduct Product { get; set; }
         public decimal Amount { get; set; }
         public decimal Price { get; set; }

@@ -1,14 +1,17 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Clients.MenuApp.Models;
 using Newtonsoft.Json.Linq;
+using Plugin.Extension;
 using Plugin.AlroTra.App.Extensions.MenuApp;
 using Plugin.AlroTra.App.Handlers;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.StandIn;
+using Serilog;
 using Xunit;
 
 namespace AlroTra.Tests
@@ -75,6 +78,25 @@ namespace AlroTra.Tests
                 WaitFor(() => CardBalance() > 0m);
                 Thread.Sleep(500);
                 Assert.Equal(1.15m, CardBalance());
+            }
+        }
+
+        [Fact]
+        public void ClosedOrderRefusedByMenuApp_IsLoggedAsAnError()
+        {
+            Log.Logger = new LoggerConfiguration().WriteTo.IikoSink().CreateLogger();
+            using (new MenuAppOrderSendedHandler())
+            {
+                var order = _host.AddOrder(PluginHost.Order());
+                order.SetMenuAppCardNumber("0000000000", _host);
+
+                Close(order);
+
+                WaitFor(() =>
+                {
+                    lock (_host.Log.Entries)
+                        return _host.Log.Entries.Any(entry => entry.Level == "ERROR" && entry.Message.Contains(order.Id.ToString()));
+                });
             }
         }
 

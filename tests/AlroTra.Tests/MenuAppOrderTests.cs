@@ -41,11 +41,12 @@ namespace AlroTra.Tests
         }
 
         [Fact]
-        public void ToMenuAppItems_MapsLiveProductItemsWithModifiers()
+        public void ToMenuAppItems_MapsLiveProductItemsWithLiveModifiers()
         {
             var order = PluginHost.Order();
             var pizza = order.Items[0];
             pizza.AssignedModifiers.Add(new OrderModifierItem { Product = new Product { Name = "Cheese" }, Amount = 1, Price = 1.5m });
+            pizza.AssignedModifiers.Add(new OrderModifierItem { Product = new Product { Name = "Bacon" }, Amount = 1, Price = 2m, Deleted = true });
             order.Items[1].Deleted = true;
 
             var item = Assert.Single(order.Items.ToMenuAppItems());

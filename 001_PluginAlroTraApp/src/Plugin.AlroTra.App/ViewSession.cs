@@ -22,6 +22,7 @@ namespace Plugin.AlroTra.App
         {
             GetDispatcher().Invoke(() =>
             {
+                var outer = _window;
                 try
                 {
                     _window = createView();
@@ -29,7 +30,7 @@ namespace Plugin.AlroTra.App
                 }
                 finally
                 {
-                    _window = null;
+                    _window = outer;
                 }
             });
         }

@@ -82,22 +82,23 @@ namespace Plugin.AlroTra.App.Handlers
                                 timeSpan, retryNumber);
                         });
 
+                RestResponse<ResponseData<ConfirmData>> response = null;
                 if (!string.IsNullOrWhiteSpace(cardNumber))
                 {
-                    retryPolicy.Execute(() => PluginContext.PosLoyaltyClient.ConfirmTicket(new ConfirmBody
+                    response = retryPolicy.Execute(() => PluginContext.PosLoyaltyClient.ConfirmTicket(new ConfirmBody
                     {
                         LoyaltyCode = cardNumber,
                         Ticket = new Ticket
                         {
                             Id = order.Id.ToString(),
-                            OrderType = Clients.MenuApp.Enums.OrderType.Delivery,
+                            OrderType = Clients.MenuApp.Enums.OrderType.DineIn,
                             Items = order.Items.ToMenuAppItems()
                         }
                     }));
                 }
                 else if (!string.IsNullOrWhiteSpace(coupon))
                 {
-                    retryPolicy.Execute(() => PluginContext.PosLoyaltyClient.ConfirmTicket(new ConfirmBody
+                    response = retryPolicy.Execute(() => PluginContext.PosLoyaltyClient.ConfirmTicket(new ConfirmBody
                     {
                         Discounts = new[]
                         {
@@ -109,11 +110,15 @@ namespace Plugin.AlroTra.App.Handlers
                         Ticket = new Ticket
                         {
                             Id = order.Id.ToString(),
-                            OrderType = Clients.MenuApp.Enums.OrderType.Delivery,
+                            OrderType = Clients.MenuApp.Enums.OrderType.DineIn,
                             Items = order.Items.ToMenuAppItems()
                         }
                     }));
                 }
+
+                if (response is { IsSuccessful: false })
+                    Serilog.Log.Error("Order {OrderNumber}:{OrderId} was not confirmed by MENU APP: {StatusCode} {ErrorMessage} {Content}",
+                        order.Number, order.Id, (int)response.StatusCode, response.ErrorMessage, response.Content);
             }
             catch (Exception ex)
             {

@@ -19,7 +19,7 @@ public sealed class WindowBarcodeScanner : IDisposable
         view.KeyDown += View_KeyDown;
         _processBarcode = processBarcode;
         _processBarcodeTimer = new Timer(_delay.TotalMilliseconds);
-        _processBarcodeTimer.Elapsed += Elapsed;
+        _processBarcodeTimer.Elapsed += (sender, e) => view.Dispatcher.Invoke(() => Elapsed(sender, e));
     }
 
     private void Elapsed(object sender, ElapsedEventArgs e)

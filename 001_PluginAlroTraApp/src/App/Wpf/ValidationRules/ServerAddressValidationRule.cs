@@ -7,12 +7,12 @@ internal sealed class ServerAddressValidationRule
 {
     public IValidationState Validate(object value)
     {
-        if (value is not string url)
+        if (value is not (string or null))
             return new ValidationState(false, "Server address is not correct");
 
         try
         {
-            var _ = new UriBuilder(url);
+            var _ = new UriBuilder((string)value);
             return ValidationState.Valid;
         }
         catch (UriFormatException)

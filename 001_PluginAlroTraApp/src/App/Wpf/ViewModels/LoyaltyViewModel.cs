@@ -164,6 +164,7 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                     CardNumberClearCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
                     CouponClearCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
                     BarcodeScannedCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
+                    LoadLoyaltiesCommand.ThrownExceptions.Subscribe(ex => Log.Error(ex, ex.Message)),
 
                     this.WhenAnyValue(vm => vm.CardNumber, vm => vm.Coupon).Subscribe(_ =>
                     {
@@ -176,14 +177,14 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                             PromotionsInfoText = PleaseEnterCouponOrCardString;
                         });
                     }),
-                    this.WhenAnyValue(vm => vm.CardNumber).Subscribe(_ =>
+                    this.WhenAnyValue(vm => vm.CardNumber).Where(cardNumber => !string.IsNullOrEmpty(cardNumber)).Subscribe(_ =>
                     {
                         _view.Dispatcher.Invoke(() =>
                         {
                             Coupon = string.Empty;
                         });
                     }),
-                    this.WhenAnyValue(vm => vm.Coupon).Subscribe(_ =>
+                    this.WhenAnyValue(vm => vm.Coupon).Where(coupon => !string.IsNullOrEmpty(coupon)).Subscribe(_ =>
                     {
                         _view.Dispatcher.Invoke(() =>
                         {
@@ -286,7 +287,7 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                     Ticket = new Ticket
                     {
                         Id = _order.Id.ToString(),
-                        OrderType = OrderType.Delivery,
+                        OrderType = OrderType.DineIn,
                         Items = _order.Items.ToMenuAppItems()
                     }
                 });

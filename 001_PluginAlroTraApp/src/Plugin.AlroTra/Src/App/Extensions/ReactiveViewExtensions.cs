@@ -20,7 +20,7 @@ namespace Plugin.AlroTra.App.Extensions
         /// <typeparam name="TViewModel">Type of the ViewModel.</typeparam>
         /// <typeparam name="TViewModelProperty">Type of the ViewModel property to validate.</typeparam>
         /// <param name="this">View instance to apply ToolTip to.</param>
-        /// <param name="viewModel">The ViewModel to get the ValidationContext from.</param>
+        /// <param name="viewModel">The ViewModel of the property; the ValidationContext is read from the view's current ViewModel.</param>
         /// <param name="viewModelProperty">The ViewModel property whose validation errors are shown.</param>
         /// <param name="viewProperty">The View property to get the UI element to add ToolTip to from.</param>
         /// <returns>An IDisposable that will teardown the binding, disposing it will prevent the ToolTip from showing.</returns>
@@ -42,7 +42,7 @@ namespace Plugin.AlroTra.App.Extensions
                         .ToObservable()
                         .Select(
                             _ => Observable.CombineLatest(
-                                viewModel.ValidationContext.Validations
+                                vm.ValidationContext.Validations
                                     .OfType<BasePropertyValidation<TViewModel, string>>()
                                     .Where(x => x.ContainsProperty(viewModelProperty, false))
                                     .Select(x => x.ValidationStatusChange)))

@@ -35,8 +35,6 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                 CloseCommand = ReactiveCommand.CreateFromObservable(Close);
 
                 _diagnosticsItems = DiagnosticCommand.ToProperty(this, x => x.DiagnosticsItems);
-                
-                DiagnosticCommand.Execute().RunAsync(CancellationToken.None);
 
                 var disposables = new CompositeDisposable();
                 
@@ -51,6 +49,8 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                 }));
 
                 _disposables = disposables;
+
+                DiagnosticCommand.Execute().RunAsync(CancellationToken.None);
             }
             catch (Exception ex)
             {

@@ -49,6 +49,7 @@ namespace Plugin.AlroTra.App.Extensions.MenuApp
                     Quantity = item.Amount,
                     PriceLevel = new PriceLevel { Id = item.Product.Id.ToString(), Price = item.Price },
                     Modifiers = item.AssignedModifiers
+                        .Where(modifier => !modifier.Deleted)
                         .Select(modifier => new Modifier
                         {
                             Id = modifier.Product.Id.ToString(),

@@ -8,9 +8,9 @@ namespace Plugin.AlroTra.App.Wpf.Converters;
 
 public class AccessStatusToColorBrushConverter : IBindingTypeConverter, IEnableLogger
 {
-    private readonly Color _green = Color.FromRgb(byte.Parse("112"), byte.Parse("185"), byte.Parse("108"));
-    private readonly Color _red = Color.FromRgb(byte.Parse("237"), byte.Parse("88"), byte.Parse("1"));
-    private readonly Color _yellow = Color.FromRgb(byte.Parse("255"), byte.Parse("168"), byte.Parse("0"));
+    private readonly Color _green = Color.FromRgb(112, 185, 108);
+    private readonly Color _red = Color.FromRgb(237, 88, 1);
+    private readonly Color _yellow = Color.FromRgb(255, 168, 0);
 
     public int GetAffinityForObjects(Type fromType, Type toType)
     {
@@ -19,8 +19,8 @@ public class AccessStatusToColorBrushConverter : IBindingTypeConverter, IEnableL
 
     public bool TryConvert(object from, Type toType, object conversionHint, out object result)
     {
-        if (from is { } state && from is AccessStatus)
-            switch ((AccessStatus)state)
+        if (from is AccessStatus state)
+            switch (state)
             {
                 case AccessStatus.Success:
                     result = new SolidColorBrush(_green);

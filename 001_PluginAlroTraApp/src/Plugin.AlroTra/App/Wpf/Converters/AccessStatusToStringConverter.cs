@@ -21,8 +21,8 @@ public class AccessStatusToStringConverter : IBindingTypeConverter, IEnableLogge
 
     public bool TryConvert(object from, Type toType, object conversionHint, out object result)
     {
-        if (from is { } state && from is AccessStatus)
-            switch ((AccessStatus)state)
+        if (from is AccessStatus state)
+            switch (state)
             {
                 case AccessStatus.Success:
                     result = SuccessResultValue;

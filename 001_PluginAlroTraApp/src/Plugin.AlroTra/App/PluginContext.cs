@@ -17,7 +17,7 @@ namespace Plugin.AlroTra.App
     /// </summary>
     public static class PluginContext
     {
-        private const string MenuAppConfigKey = "MenuAppConfig";
+        internal const string MenuAppConfigKey = "MenuAppConfig";
 
         private static ViewSession _viewSession;
 

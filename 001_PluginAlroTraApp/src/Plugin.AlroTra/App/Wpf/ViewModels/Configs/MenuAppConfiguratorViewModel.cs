@@ -138,7 +138,6 @@ public sealed class MenuAppConfiguratorViewModel : ReactiveObject, IValidatableV
     public IObservable<Unit> CheckAccess() =>
         Observable.Start(() =>
         {
-            var requestId = Guid.NewGuid().ToString();
             var config = Config;
 
             var authClient = new AuthenticationClient(PluginContext.AppCache, Log.Logger, config);
@@ -200,8 +199,8 @@ public sealed class MenuAppConfiguratorViewModel : ReactiveObject, IValidatableV
 
             loader.Save(config);
 
-            PluginContext.AppCache.Remove("MenuAppConfig");
-            PluginContext.AppCache.Add("MenuAppConfig", config, new MemoryCacheEntryOptions
+            PluginContext.AppCache.Remove(PluginContext.MenuAppConfigKey);
+            PluginContext.AppCache.Add(PluginContext.MenuAppConfigKey, config, new MemoryCacheEntryOptions
                 { AbsoluteExpiration = DateTimeOffset.Now.AddMinutes(1) });
 
             PluginContext.ViewSession.Close();

@@ -1,3 +1,4 @@
+using Clients.MenuApp.Interfaces;
 using Clients.MenuApp.Models;
 using Ninject;
 using Plugin.AlroTra.App.Enums;
@@ -122,7 +123,7 @@ namespace Plugin.AlroTra.App.Handlers
                 ClientSecret = PluginContext.MenuAppConfig.ClientSecret
             };
 
-            var response = PluginContext.Kernel.Get<Clients.MenuApp.Interfaces.IAuthenticationClient>().GetAuthToken(authBody);
+            var response = PluginContext.Kernel.Get<IAuthenticationClient>().GetAuthToken(authBody);
 
             if (response.StatusCode == 0)
             {

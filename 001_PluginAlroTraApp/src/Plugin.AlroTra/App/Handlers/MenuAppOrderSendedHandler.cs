@@ -11,6 +11,7 @@ using Clients.MenuApp.Models;
 using Plugin.AlroTra.App.Extensions;
 using Plugin.AlroTra.App.Extensions.MenuApp;
 using Plugin.AlroTra.App.Models;
+using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;
 
 namespace Plugin.AlroTra.App.Handlers
@@ -34,7 +35,7 @@ namespace Plugin.AlroTra.App.Handlers
             };
         }
 
-        private void OnOrderChanged(Resto.Front.Api.Data.Common.EntityChangedEventArgs<Resto.Front.Api.Data.Orders.IOrder> arg)
+        private void OnOrderChanged(EntityChangedEventArgs<IOrder> arg)
         {
             try
             {
@@ -78,7 +79,7 @@ namespace Plugin.AlroTra.App.Handlers
                         item => TimeSpan.FromSeconds(20),
                         onRetry: (result, timeSpan, retryNumber, context) =>
                         {
-                            Serilog.Log.Information("Order sanding failed. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}.",
+                            Serilog.Log.Information("Order sending failed. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}.",
                                 timeSpan, retryNumber);
                         });
 

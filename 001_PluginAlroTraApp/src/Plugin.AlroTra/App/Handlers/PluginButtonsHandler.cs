@@ -1,5 +1,7 @@
 using Plugin.AlroTra.App.Helpers;
 using Plugin.AlroTra.App.Wpf.Views.Configs;
+using Resto.Front.Api;
+using Resto.Front.Api.UI;
 using Serilog;
 using System;
 using System.Reactive.Disposables;
@@ -21,7 +23,7 @@ namespace Plugin.AlroTra.App.Handlers
             _subscription = subscription;
         }
 
-        private void OpenMenuAppConfigurator((Resto.Front.Api.UI.IViewManager viewManager, Resto.Front.Api.IReceiptPrinter _) arg)
+        private void OpenMenuAppConfigurator((IViewManager viewManager, IReceiptPrinter _) arg)
         {
             try
             {

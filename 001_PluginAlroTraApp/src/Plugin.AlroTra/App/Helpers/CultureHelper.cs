@@ -84,7 +84,7 @@ namespace Plugin.AlroTra.App.Helpers
 
             var resourceDictionaryGet = GetCultureResourceDictionary();
             foreach (var dictionary in resourceDictionary.MergedDictionaries
-                .Where(item => item.Source.OriginalString.Contains($"Strings.")))
+                .Where(item => item.Source.OriginalString.Contains("Strings.")))
             {
                 foreach (string currentKey in resourceDictionaryGet.Keys)
                 {
